@@ -102,6 +102,8 @@ public partial class ParameterEditModal<TEntity> : ComponentBase where TEntity :
         }
     }
 
+    private bool IsDisplayedField(ParameterHeaderData.ParameterHeaderColumn field) => field.IsEditable;
+
     #endregion
 
     #region Methods

@@ -180,6 +180,7 @@ public partial class Parameter<TEntity> : ComponentBase where TEntity : class, I
         builder.AddComponentReferenceCapture(70, value => _editModal = (ParameterEditModal<TEntity>)value);
         builder.CloseComponent();
     }
+    private bool IsDisplayedColumn(ParameterHeaderData.ParameterHeaderColumn column) => column.IsVisible;
     #endregion
     #region Loader
     protected override async Task OnInitializedAsync()

@@ -1,0 +1,43 @@
+using com.evrivo.lib.parametrages.Commons.DataObjects;
+using com.evrivo.lib.parametrages.Commons.Interfaces;
+using Microsoft.AspNetCore.Components;
+
+namespace com.evrivo.lib.parametrages.Front.Components.Inputs
+{
+    public partial class ParameterInputNumber<T>
+        where T : class, IParametrable, new()
+    {
+        #region Parameters
+
+        [Parameter]
+        public ParameterEntityData<T> EntityData { get; set; }
+
+        [Parameter]
+        public ParameterHeaderData.ParameterHeaderColumn HeaderData { get; set; }
+
+        #endregion
+
+        #region Datas
+
+        private double? _data { get; set; }
+
+        #endregion
+
+        #region Events
+        private void UpdateValue()
+        {
+            EntityData.SetPropertyValue(HeaderData.PropertyName, _data);
+        }
+
+        #endregion
+
+        #region Initialize
+
+        protected override void OnInitialized()
+        {
+            _data = EntityData.GetPropertyValue(HeaderData.PropertyName) is { } value ? Convert.ToDouble(value) : null;
+        }
+
+        #endregion
+    }
+}
