@@ -1,6 +1,7 @@
 using Bunit;
 using com.evrivo.lib.parametrages.Commons.Interfaces;
 using com.evrivo.lib.parametrages.Front.Components;
+using com.evrivo.lib.parametrages.Front.Modals;
 using com.evrivo.lib.parametrages.Front.Services;
 using Example;
 using Microsoft.AspNetCore.Components;
@@ -99,6 +100,11 @@ public class JobTests : ControllerTest
         Do(cut, ".form-modal-valider", e => e.Click());
         cut.WaitForAssertion(() => Assert.Single(Rows(cut)), Wait);
         Assert.Equal("fr", (await Stored<Country>()).Single().Data.Id);
+
+        var validated = false;
+        var ask = Render<ParameterAskModal>(p => p.Add(x => x.IsShown, true).Add(x => x.Validation, () => validated = true));
+        ask.Find(".form-modal-valider").Click();
+        Assert.True(validated);
     }
 
     [Fact]

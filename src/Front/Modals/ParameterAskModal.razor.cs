@@ -27,6 +27,7 @@ public class ParameterAskModal : ComponentBase
     [Parameter]
     public EventCallback<bool> IsShownChanged { get; set; }
 
+    [Parameter]
     public Action? Validation { get; set; }
 
     #endregion
