@@ -103,7 +103,7 @@ public class JobTests : ControllerTest
 
         var validated = false;
         var ask = Render<ParameterAskModal>(p => p.Add(x => x.IsShown, true).Add(x => x.Validation, () => validated = true));
-        ask.Find(".form-modal-valider").Click();
+        Do(ask, ".form-modal-valider", e => e.Click());
         Assert.True(validated);
     }
 
