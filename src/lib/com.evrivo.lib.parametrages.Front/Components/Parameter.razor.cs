@@ -225,7 +225,7 @@ public partial class Parameter<TEntity> : ComponentBase where TEntity : class, I
             StateHasChanged();
             await Task.Delay(1);
             _data = await _parameterFrontService.GetParameterEntitiesData<TEntity>();
-            SortOrder? sortOrder1 = args.Sorts?.FirstOrDefault()?.SortOrder;
+            SortOrder? sortOrder = args.Sorts?.FirstOrDefault()?.SortOrder;
             string sortProperty = args.Sorts?.FirstOrDefault()?.Property ?? "";
             if (!string.IsNullOrEmpty(ChildPropertyName))
             {
@@ -235,11 +235,11 @@ public partial class Parameter<TEntity> : ComponentBase where TEntity : class, I
             {
                 ApplyCustomFilter();
             }
-            if (!sortOrder1.HasValue)
+            if (!sortOrder.HasValue)
             {
                 _entityList = _data.Datas;
             }
-            else if (sortOrder1 == SortOrder.Ascending)
+            else if (sortOrder == SortOrder.Ascending)
             {
                 _entityList = _data.Datas.OrderBy(d => d.GetPropertyValue(sortProperty)).ToList();
             }
@@ -339,7 +339,7 @@ public partial class Parameter<TEntity> : ComponentBase where TEntity : class, I
     {
         await Task.Delay(1);
         var selectedEntity = _selectedDatas.FirstOrDefault();
-        var entity = selectedEntity?.Data ?? default;
+        var entity = selectedEntity?.Data;
         await SelectedEntityChanged.InvokeAsync(entity);
         await OnRowSelected.InvokeAsync();
     }
@@ -348,7 +348,6 @@ public partial class Parameter<TEntity> : ComponentBase where TEntity : class, I
     public delegate IEnumerable<TEntity> FitlerMethod(IEnumerable<TEntity> entities);
     public void FilterByParent()
     {
-        var prop = typeof(TEntity).GetProperty(ChildPropertyName);
         _data.Datas = Parent == null ? new List<ParameterEntityData<TEntity>>() :
             _data.Datas.Where(d => ((string)d.GetPropertyValue(ChildPropertyName)) == Parent.Id).ToList();
     }
